@@ -73,8 +73,7 @@ namespace LJRichTextBox
         public LJRichTextBox()
         {
             InitializeComponent();
-            // Both fonts are taken from Font at construction time. A later change to Font does not
-            // update them.
+            // Both fonts are taken from Font here and again in OnFontChanged whenever Font changes.
             FontUnSelect = this.Font;
             FontSelect = new Font(Font, FontStyle.Bold);
 
@@ -91,6 +90,17 @@ namespace LJRichTextBox
         }
 
         /// <summary>
+        /// 控件字体改变后事件
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            FontUnSelect = this.Font;
+            FontSelect = new Font(Font, FontStyle.Bold);
+        }
+
+        /// <summary>
         /// 控件文本改变后事件
         /// </summary>
         /// <param name="sender"></param>
@@ -100,7 +110,7 @@ namespace LJRichTextBox
             // The caret offset is saved first because both the rewrite of Text below and the
             // highlight pass move the selection, and it is restored after each.
             int saveStart = SelectionStart;
-            if (RegexValidate)
+            if (RegexValidate && RegexValidateText != null)
             {
                 // Only text matched by RegexValidateText is kept: every match is joined in order
                 // and everything between matches is dropped. For example, with the pattern \d,

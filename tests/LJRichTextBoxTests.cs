@@ -48,6 +48,14 @@ namespace LJRichTextBox.Tests
                 box.Select(25, 1);
                 box.SelectedText = "x";
                 Assert.True(IsPlain(box, 14, 12));
+
+                // A Font set by the form after construction is the one the text keeps.
+                box.Font = new Font(FontFamily.GenericSansSerif, 20);
+                box.Text = "a{-Page.Url-}";
+                box.Select(0, 1);
+                Assert.Equal(20, box.SelectionFont.Size);
+                box.Select(1, 12);
+                Assert.Equal(20, box.SelectionFont.Size);
             }
         }
 
