@@ -619,7 +619,7 @@ namespace LJRichTextBox
 
             // A return of 0 (S_OK) means ContentRect holds the theme's content area for that
             // rectangle. On failure, borderRect keeps its previous value.
-            if (NativeMethods.GetThemeBackgroundContentRect(hTheme, hDC, 1, 1, ref BorderRect, out ContentRect) == 0)
+            if (NativeMethods.GetThemeBackgroundContentRect(hTheme, hDC, NativeMethods.EP_EDITTEXT, NativeMethods.ETS_NORMAL, ref BorderRect, out ContentRect) == 0)
             {
                 // This shrinks the content by one pixel on every side, making the border one pixel
                 // wider than the theme reports. For example, theme content 1,1,279,20 in window
