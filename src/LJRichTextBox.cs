@@ -78,7 +78,7 @@ namespace LJRichTextBox
             FontSelect = new Font(Font, FontStyle.Bold);
 
             TextChanged += new EventHandler(TextChangedEx);
-            KeyDown += new KeyEventHandler(richTextBox1_KeyDown);
+            KeyDown += new KeyEventHandler(LJRichTextBox_KeyDown);
             // ContextMenuStrip is only assigned inside InitializeComponent, so this hook must come
             // after that call.
             ContextMenuStrip.ItemClicked += new ToolStripItemClickedEventHandler(ContextMenuStripClikEx);
@@ -172,7 +172,7 @@ namespace LJRichTextBox
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void richTextBox1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void LJRichTextBox_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             if (e.Control && e.KeyCode == System.Windows.Forms.Keys.V)
             {
@@ -592,20 +592,20 @@ namespace LJRichTextBox
                 return;
 
             NativeMethods.NCCALCSIZE_PARAMS NCCSParam = new NativeMethods.NCCALCSIZE_PARAMS();
-            NativeMethods.RECT BorderRect;
+            NativeMethods.RECT WndRect;
 
             // A zero wParam means lParam points to a single RECT. Otherwise lParam points to an
             // NCCALCSIZE_PARAMS whose first rectangle is the proposed window rectangle.
             if (m.WParam == IntPtr.Zero)
             {
                 // 获得原来的尺寸 (包含边框区域)
-                BorderRect = (NativeMethods.RECT)Marshal.PtrToStructure(m.LParam, typeof(NativeMethods.RECT));
+                WndRect = (NativeMethods.RECT)Marshal.PtrToStructure(m.LParam, typeof(NativeMethods.RECT));
             }
             else
             {
                 // 获得原来的尺寸 (包含边框区域)
                 NCCSParam = (NativeMethods.NCCALCSIZE_PARAMS)Marshal.PtrToStructure(m.LParam, typeof(NativeMethods.NCCALCSIZE_PARAMS));
-                BorderRect = NCCSParam.rgrc0;
+                WndRect = NCCSParam.rgrc0;
             }
 
             // 内容区域尺寸
@@ -619,7 +619,7 @@ namespace LJRichTextBox
 
             // A return of 0 (S_OK) means ContentRect holds the theme's content area for that
             // rectangle. On failure, borderRect keeps its previous value.
-            if (NativeMethods.GetThemeBackgroundContentRect(hTheme, hDC, NativeMethods.EP_EDITTEXT, NativeMethods.ETS_NORMAL, ref BorderRect, out ContentRect) == 0)
+            if (NativeMethods.GetThemeBackgroundContentRect(hTheme, hDC, NativeMethods.EP_EDITTEXT, NativeMethods.ETS_NORMAL, ref WndRect, out ContentRect) == 0)
             {
                 // This shrinks the content by one pixel on every side, making the border one pixel
                 // wider than the theme reports. For example, theme content 1,1,279,20 in window
@@ -628,10 +628,10 @@ namespace LJRichTextBox
 
                 // 原来的内容区域和经过 visual style计算后的区域的大小差就是边框区域
                 borderRect = new NativeMethods.RECT(
-                    ContentRect.Left - BorderRect.Left,
-                    ContentRect.Top - BorderRect.Top,
-                    BorderRect.Right - ContentRect.Right,
-                    BorderRect.Bottom - ContentRect.Bottom);
+                    ContentRect.Left - WndRect.Left,
+                    ContentRect.Top - WndRect.Top,
+                    WndRect.Right - ContentRect.Right,
+                    WndRect.Bottom - ContentRect.Bottom);
 
                 // 根据不同的消息WParam的参数
                 // 返回新的非工作区的大小
