@@ -81,7 +81,7 @@ namespace LJRichTextBox
             KeyDown += new KeyEventHandler(LJRichTextBox_KeyDown);
             // ContextMenuStrip is only assigned inside InitializeComponent, so this hook must come
             // after that call.
-            ContextMenuStrip.ItemClicked += new ToolStripItemClickedEventHandler(ContextMenuStripClikEx);
+            ContextMenuStrip.ItemClicked += new ToolStripItemClickedEventHandler(ContextMenuStripClickEx);
 
             Multiline = false;
             Size = new Size(280, 21);
@@ -188,7 +188,7 @@ namespace LJRichTextBox
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ContextMenuStripClikEx(object sender, ToolStripItemClickedEventArgs e)
+        private void ContextMenuStripClickEx(object sender, ToolStripItemClickedEventArgs e)
         {
             ToolStripItem item = e.ClickedItem;
 
@@ -235,15 +235,15 @@ namespace LJRichTextBox
             // The start is saved before inserting because assigning SelectedText moves the caret
             // to the end of the inserted text.
             int saveStart = SelectionStart;
-            int hightLightLen = str.Length;
+            int highLightLen = str.Length;
             this.SelectedText = str;
-            this.Select(saveStart, hightLightLen);
+            this.Select(saveStart, highLightLen);
             SelectionColor = color;
             SelectionFont = FontSelect;
             // For example, with the caret at 5 and str "{-Page.Url-}" (12 characters), characters
             // 5 to 16 are coloured and the caret goes to 17. Setting colour and font on that empty
             // selection sets the style for text typed next.
-            this.Select(saveStart + hightLightLen, 0);
+            this.Select(saveStart + highLightLen, 0);
             SelectionColor = Color.Black;
             SelectionFont = Font;
         }
