@@ -153,8 +153,7 @@ namespace LJRichTextBox
                     SelectionColor = Color.Black;
                     while (m.Success)
                     {
-                        string highLightText = m.Value;
-                        Select(m.Index, highLightText.Length);
+                        Select(m.Index, m.Length);
                         SelectionFont = FontSelect;
                         SelectionColor = Color.Green;
                         m = m.NextMatch();
@@ -753,9 +752,7 @@ namespace LJRichTextBox
             }
 
             // 读取RenderWithVisualStyles的值
-            bool status = (bool)visualStylesEnabled.GetValue(null, null);
-
-            return status;
+            return (bool)visualStylesEnabled.GetValue(null, null);
         }
 
         /// <summary>
